@@ -19,8 +19,6 @@ namespace TerminalManager.API
         public ErrorReporter()
         {
             ErrorCode = "";
-            // The timestamp is fixed at construction, so every report from the shared instance
-            // carries the same "datetime" value.
             DateTime = DateTime.Now;
             Details = "";
         }
@@ -28,6 +26,7 @@ namespace TerminalManager.API
         public void WriteErrorReport(string errorCode, string details, string clientDetails, string folderName)
         {
             ErrorCode = errorCode;
+            DateTime = DateTime.Now;
             Details = details;
             var errorReport = new Dictionary<String, Object>
             {
