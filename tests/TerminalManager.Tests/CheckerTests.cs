@@ -15,12 +15,13 @@ namespace TerminalManager.Tests
         }
 
         [Fact]
-        public void HourlyCheckWritesAutosyncReportsAndSkipsTerminalWithoutAutoSyncExe()
+        public void HourlyCheckWritesAutosyncReportsAndReportsMissingAutosync()
         {
             WriteConfiguration(
                 Terminal(21, 5, 1, server: ServerPath, autosync: AutosyncPath),
                 Terminal(21, 5, 3, pos: PosPath, autosync: AutosyncPath),
-                Terminal(22, 5, 3, pos: PosPath, autosync: EmptyAutosyncPath));
+                Terminal(22, 5, 3, pos: PosPath, autosync: EmptyAutosyncPath),
+                Terminal(22, 5, 2, server: ServerPath, pos: PosPath));
 
             Run(new HourlyCheckerBackgroundWorker());
 
@@ -36,6 +37,10 @@ namespace TerminalManager.Tests
             Assert.Equal("A0003", (string)JObject.Parse(Reports("5-22-1-POS", "errors").Single())["errorcode"]);
             Assert.Empty(Reports("5-22-1-POS", "autosync"));
             Assert.Empty(Reports("5-22-1-POS", "autosyncstatus"));
+
+            Assert.Contains("[5-22-1-VSS] Branch 5 Terminal 1 State is Offline", SystemLog());
+            Assert.DoesNotContain("Terminal 0 State", SystemLog());
+            Assert.Equal("A0001", (string)JObject.Parse(Reports("5-22-1-VSS", "errors").Single())["errorcode"]);
         }
 
         [Fact]

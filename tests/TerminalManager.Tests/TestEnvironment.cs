@@ -27,6 +27,8 @@ namespace TerminalManager.Tests
         public static readonly string ApiStore = Environment.GetEnvironmentVariable("TM_API_STORE") ?? "/tmp/tm-api-store";
         // "tmpass" encrypted as the README says.
         public const string EncryptedPassword = "24Gx/m8oTv2glwz+0cur3Q==";
+        // "wrong", encrypted the same way.
+        public const string WrongPassword = "HifBf4yv2osPEHCX78sLmQ==";
 
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "tm-tests-" + Guid.NewGuid().ToString("N"));
         public static string ServerPath => Path.Combine(Folder, "server");
