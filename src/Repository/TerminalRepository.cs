@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -55,7 +56,7 @@ namespace TerminalManager.Repository
                 return XDocument.Load(path + "\\Settings.xml").Element("Setting").Element("Application").Elements()
                     .ToDictionary(element => element.Name.LocalName, element => element.Value);
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
                 ErrorLogger.Instance.Write("Failed to read " + name + " Settings.xml. Exception: " + e.Message);
                 return null;
