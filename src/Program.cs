@@ -26,6 +26,8 @@ namespace TerminalManager
             }
             else
             {
+                // A configuration that can't be read gets its message and restart before the checks.
+                _ = Settings.Instance;
                 Application.Run(new MainForm());
             }
         }
