@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -19,9 +20,9 @@ namespace TerminalManager.Repository
     public class HardwareRepository
     {
         /// <summary>
-        /// Answers with this machine's public address and its location as JSON.
+        /// Answers with this machine's public address and its location as JSON; set in App.config.
         /// </summary>
-        private const string IpLookupUrl = "http://ip-api.com/json/";
+        private static readonly string IpLookupUrl = ConfigurationManager.AppSettings["IpLookupUrl"];
 
         public static string GetProcessor()
         {

@@ -1,7 +1,9 @@
 // Stand-in for the Terminal Manager API service, which can't be had here. It confirms
 // installations (assigning and keeping client branch ids) and keeps the reports that are posted
-// to it, each with its decoded client header, in a file per endpoint.
-// Usage: ApiServer.exe ADDRESS PORT FOLDER
+// to it, each with its decoded client header, in a file per endpoint. It also stands in for the
+// public IP / location lookup service: GET /json/ answers the caller's address as it sees it and
+// the location given at start.
+// Usage: ApiServer.exe ADDRESS PORT FOLDER [CITY REGION COUNTRY]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,10 +22,12 @@ namespace ApiServer
         const string ReportCredentials = "API_USER:API_PASSWORD";
 
         static string _folder;
+        static string[] _location;
 
         static void Main(string[] args)
         {
             _folder = args[2];
+            _location = args.Skip(3).Concat(Enumerable.Repeat("", 3)).Take(3).ToArray();
             Directory.CreateDirectory(_folder);
 
             var listener = new HttpListener();
@@ -59,9 +63,20 @@ namespace ApiServer
         static int Handle(HttpListenerRequest request, string body, out string answer)
         {
             var path = request.Url.AbsolutePath.TrimEnd('/');
+            if (request.HttpMethod == "GET" && path == "/json")
+            {
+                answer = new JObject
+                {
+                    ["query"] = request.RemoteEndPoint.Address.ToString(),
+                    ["city"] = _location[0],
+                    ["regionName"] = _location[1],
+                    ["country"] = _location[2]
+                }.ToString(Formatting.None);
+                return 200;
+            }
             if (request.HttpMethod != "POST")
             {
-                answer = "Only POST is served.";
+                answer = "Only POST is served, and GET /json/.";
                 return 405;
             }
 

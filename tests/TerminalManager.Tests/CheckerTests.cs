@@ -53,8 +53,10 @@ namespace TerminalManager.Tests
             Run(new MonthlyCheckerBackgroundWorker());
 
             Assert.False(string.IsNullOrEmpty((string)JObject.Parse(Reports("5-23-0-SERVER", "unitspecs").Single())["architecture"]));
-            Assert.Equal(System.Environment.MachineName,
-                (string)JObject.Parse(Reports("5-23-0-SERVER", "hardwaresettings").Single())["computer_name"]);
+            var hardware = JObject.Parse(Reports("5-23-0-SERVER", "hardwaresettings").Single());
+            Assert.Equal(System.Environment.MachineName, (string)hardware["computer_name"]);
+            Assert.Equal("127.0.0.1", (string)hardware["public_ip"]);
+            Assert.Equal("Springfield, Illinois, United States", (string)hardware["location"]);
             var readings = JObject.Parse(Reports("5-23-0-SERVER", "readings").Single())["readings"];
             Assert.Equal("2026-11-30 02:05:00", (string)readings["zreading"]["date"]);
             Assert.Equal(50m, (decimal)readings["posd"]["total"]);
