@@ -31,11 +31,11 @@ namespace TerminalManager.API
             var errorReport = new Dictionary<String, Object>
             {
                 {"errorcode", ErrorCode},
-                {"datetime", DateTime.ToString("yyyy-MM-dd hh:mm:ss")},
+                {"datetime", DateTime.ToString("yyyy-MM-dd HH:mm:ss")},
                 {"details", Details}
             };
 
-            var log = "Report DateTime: [" + System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "]"
+            var log = "Report DateTime: [" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "]"
                       + "\r\nClient Header: [" + clientDetails + "]"
                       + "\r\n" + ConverterHelper.JsonConverter(errorReport);
 

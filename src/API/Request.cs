@@ -40,9 +40,7 @@ namespace TerminalManager.API
                     // logged and reported as failure.
                     if (response.StatusCode == HttpStatusCode.OK) return true;
 
-                    // Content here is the content object itself, not the response body, so the log
-                    // shows its type name rather than the server's text.
-                    ErrorLogger.Instance.Write("[API] POST Request Failed! [Endpoint: " + url + "][Response: " + response.StatusCode + " " + response.Content + "]");
+                    ErrorLogger.Instance.Write("[API] POST Request Failed! [Endpoint: " + url + "][Response: " + response.StatusCode + " " + await response.Content.ReadAsStringAsync() + "]");
                     return false;
                 }
             }
@@ -74,7 +72,7 @@ namespace TerminalManager.API
                     // Null means failure, so callers must check for it before parsing.
                     if (response.StatusCode == HttpStatusCode.OK) return await response.Content.ReadAsStringAsync();
 
-                    ErrorLogger.Instance.Write("[API] GET Request Failed![Endpoint: " + url + "][Response: " + response.Content + "]");
+                    ErrorLogger.Instance.Write("[API] GET Request Failed![Endpoint: " + url + "][Response: " + await response.Content.ReadAsStringAsync() + "]");
                     return null;
                 }
             }

@@ -142,7 +142,7 @@ namespace TerminalManager.BackgroundWorkers
         {
             var jsonData = new Dictionary<string, object>
             {
-                {"datetime", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss")},
+                {"datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                 {"version", TerminalRepository.GetAutosyncVersion(Terminal.AutosyncPath)},
                 {"directory", Terminal.AutosyncPath},
                 {"setting", TerminalRepository.GetSettings(Terminal.AutosyncPath, "autosync")}               
@@ -151,7 +151,7 @@ namespace TerminalManager.BackgroundWorkers
             var json = ConverterHelper.JsonConverter(jsonData);
             // Each report is a header of two lines followed by the JSON on one line. The uploader
             // splits on "Report DateTime:" and CRLF, so this layout must not change.
-            json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") +
+            json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
                    "]\r\nClient Header: [" + PostClient + "]\r\n" +
                    json;
 
@@ -181,13 +181,13 @@ namespace TerminalManager.BackgroundWorkers
 
             var jsonData = new Dictionary<string, object>
             {
-                {"datetime", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss")},
+                {"datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                 {"terminalno", Terminal.TerminalNo},
                 {"status", status ? "Online" : "Offline"}
             };
 
             var json = ConverterHelper.JsonConverter(jsonData);
-            json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") +
+            json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
                    "]\r\nClient Header: [" + PostClient + "]\r\n" +
                    json;
 
@@ -279,7 +279,7 @@ namespace TerminalManager.BackgroundWorkers
         /// <summary>
         /// Tries a TCP connection to port 80 and waits a fixed 800 ms. A host that answers more
         /// slowly counts as offline. The callback's result is not used, and the return value reads
-        /// Connected directly.
+        /// Connected directly before the client is closed.
         /// </summary>
         private bool CheckState(string IPAddress)
         {
@@ -287,21 +287,23 @@ namespace TerminalManager.BackgroundWorkers
             // "localhost" in any letter case is mapped to the loopback address.
             IPAddress = IPAddress.ToLower().Equals("localhost") ? "127.0.0.1" : IPAddress;
 
-            var client = new TcpClient();
-            client.BeginConnect(IPAddress, 80, asyncResult =>
+            using (var client = new TcpClient())
             {
-                try
+                client.BeginConnect(IPAddress, 80, asyncResult =>
                 {
-                    result = client.Connected;
-                }
-                catch (NullReferenceException e)
-                {
-                    Console.WriteLine("Client closed before connected: " + e);
-                }
-            }, null);
-            System.Threading.Thread.Sleep(800);
+                    try
+                    {
+                        result = client.Connected;
+                    }
+                    catch (NullReferenceException e)
+                    {
+                        Console.WriteLine("Client closed before connected: " + e);
+                    }
+                }, null);
+                System.Threading.Thread.Sleep(800);
 
-            return client.Connected;
+                return client.Connected;
+            }
         }
     }
 }

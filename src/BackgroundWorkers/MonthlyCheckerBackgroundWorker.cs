@@ -70,22 +70,21 @@ namespace TerminalManager.BackgroundWorkers
 
             if (zreadingData != null)
             {
-                // Dates are reformatted to the same 12-hour text layout as the report header. The
-                // "hh" drops AM/PM, so 14:05 is written as 02:05.
+                // Dates are reformatted to the same 24-hour text layout as the report header.
                 var zdate = Convert.ToDateTime(zreadingData["date"]);
-                zreadingData["date"] = zdate.ToString("yyyy-MM-dd hh:mm:ss");
+                zreadingData["date"] = zdate.ToString("yyyy-MM-dd HH:mm:ss");
 
                 var zreaddate = Convert.ToDateTime(zreadingData["readingdate"]);
-                zreadingData["readingdate"] = zreaddate.ToString("yyyy-MM-dd hh:mm:ss");
+                zreadingData["readingdate"] = zreaddate.ToString("yyyy-MM-dd HH:mm:ss");
             }
 
             if (posdData != null)
             {
                 var pdate = Convert.ToDateTime(posdData["date"]);
-                posdData["date"] = pdate.ToString("yyyy-MM-dd hh:mm:ss");
+                posdData["date"] = pdate.ToString("yyyy-MM-dd HH:mm:ss");
 
                 var preaddate = Convert.ToDateTime(posdData["readingdate"]);
-                posdData["readingdate"] = preaddate.ToString("yyyy-MM-dd hh:mm:ss");
+                posdData["readingdate"] = preaddate.ToString("yyyy-MM-dd HH:mm:ss");
             }
 
             var data = new Dictionary<string, object>
@@ -96,12 +95,12 @@ namespace TerminalManager.BackgroundWorkers
 
             var jsonData = new Dictionary<string, object>
             {
-                {"datetime", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss")},
+                {"datetime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")},
                 {"readings", data}
             };
 
             var json = ConverterHelper.JsonConverter(jsonData);
-            json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") +
+            json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
                            "]\r\nClient Header: [" + PostClient + "]\r\n" +
                            json;
 
@@ -134,7 +133,7 @@ namespace TerminalManager.BackgroundWorkers
                 {"OS", HardwareRepository.GetOSVersion()}
             };
 
-            var json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") +
+            var json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
                            "]\r\nClient Header: [" + PostClient + "]\r\n" +
                            ConverterHelper.JsonConverter(data);
 
@@ -170,7 +169,7 @@ namespace TerminalManager.BackgroundWorkers
                 {"location", HardwareRepository.GetLocation()}
             };
 
-            var json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") +
+            var json = "Report DateTime: [" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") +
                            "]\r\nClient Header: [" + PostClient + "]\r\n" +
                            ConverterHelper.JsonConverter(data);
 

@@ -109,9 +109,8 @@ namespace TerminalManager.Entities
                         {
                             foreach (string setting in File.ReadAllLines(PosFile))
                             {
-                                // Stops once the four required values are set; Port is not among
-                                // them, so a sqlport line after those is not read.
-                                if (this.Server != "" && this.Username != "" && this.Password != "" && this.Database != "")
+                                // Stops once the four required values and the port are set.
+                                if (this.Server != "" && this.Username != "" && this.Password != "" && this.Database != "" && this.Port != "")
                                 {
                                     break;
                                 }
@@ -233,35 +232,37 @@ namespace TerminalManager.Entities
                     querystring += @"\Version10";
                 }
 
-                Process process = new Process();
-                process.StartInfo = new ProcessStartInfo
+                using (Process process = new Process())
                 {
-                    FileName = "cmd.exe",
-                    Arguments = querystring + " /v ClientID",
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    CreateNoWindow = false
-                };
-                process.Start();
-
-                // ReadToEnd drains the stream, so the body runs once.
-                while (!process.StandardOutput.EndOfStream)
-                {
-                    try
+                    process.StartInfo = new ProcessStartInfo
                     {
-                        // The second non-empty output line holds the value; split on four spaces,
-                        // its third field is the hex ClientID, converted to decimal.
-                        string[] output = process.StandardOutput.ReadToEnd().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-                        output = output[1].Split(new string[] { "    " }, StringSplitOptions.RemoveEmptyEntries);
-                        this.TeamViewerID = Helpers.ConverterHelper.HexToDecimal(output[2].Replace("0x", ""));
-                        this.TeamViewerPass = "<TEAMVIEWER_PASSWORD>";
-                    }
-                    catch (Exception e)
-                    {
-                        ErrorLogger.Instance.Write("Error occurred when trying to retrieve TeamViewer Credentials. Exception: " + e);
-                        return;
-                    }
+                        FileName = "cmd.exe",
+                        Arguments = querystring + " /v ClientID",
+                        UseShellExecute = false,
+                        RedirectStandardOutput = true,
+                        CreateNoWindow = false
+                    };
+                    process.Start();
 
+                    // ReadToEnd drains the stream, so the body runs once.
+                    while (!process.StandardOutput.EndOfStream)
+                    {
+                        try
+                        {
+                            // The second non-empty output line holds the value; split on four spaces,
+                            // its third field is the hex ClientID, converted to decimal.
+                            string[] output = process.StandardOutput.ReadToEnd().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                            output = output[1].Split(new string[] { "    " }, StringSplitOptions.RemoveEmptyEntries);
+                            this.TeamViewerID = Helpers.ConverterHelper.HexToDecimal(output[2].Replace("0x", ""));
+                            this.TeamViewerPass = "<TEAMVIEWER_PASSWORD>";
+                        }
+                        catch (Exception e)
+                        {
+                            ErrorLogger.Instance.Write("Error occurred when trying to retrieve TeamViewer Credentials. Exception: " + e);
+                            return;
+                        }
+
+                    }
                 }
             }
             catch (Exception e)

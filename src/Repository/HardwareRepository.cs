@@ -80,7 +80,7 @@ namespace TerminalManager.Repository
                 using (var log = new EventLog("System"))
                 {
                     var entry = log.Entries.Cast<EventLogEntry>().LastOrDefault(e => e.InstanceId == 6008);
-                    return entry?.TimeGenerated.ToString("yyyy-MM-dd hh:mm:ss");
+                    return entry?.TimeGenerated.ToString("yyyy-MM-dd HH:mm:ss");
                 }
             }
             catch (Exception e)

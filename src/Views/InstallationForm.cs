@@ -79,10 +79,10 @@ namespace TerminalManager.Views
                 MessageDialogHelper.ShowErrorDialog(MessageDialog.FileNotFound, message);
                 Program.Restart();
             }
-            var xdoc = XDocument.Load(configpath);
-            var app = xdoc.Element("Configuration").Element("Application");
             try
             {
+                var xdoc = XDocument.Load(configpath);
+                var app = xdoc.Element("Configuration").Element("Application");
                 clientidTextBox.Text = app.Element("ClientId").Value;
                 apiversionComboBox.Text = app.Element("ApiVersion").Value;
                 apiaddressTextBox.Text = app.Element("ApiServerAddress").Value;
@@ -187,7 +187,7 @@ namespace TerminalManager.Views
             try
             {
                 clientnetworkList = new List<Dictionary<string, object>>();
-                if (!apiaddressTextBox.Text.Contains("http://")) apiaddressTextBox.Text = "http://" + apiaddressTextBox.Text;
+                if (!apiaddressTextBox.Text.Contains("http://") && !apiaddressTextBox.Text.Contains("https://")) apiaddressTextBox.Text = "http://" + apiaddressTextBox.Text;
                 var builder = new UriBuilder(apiaddressTextBox.Text + @"/api/v" + apiversionComboBox.Text + @"/installation/confirm");
                 _installationBackgroundWorker = new InstallationBackgroundWorker();
                 _installationBackgroundWorker.Builder = builder;
@@ -407,9 +407,9 @@ namespace TerminalManager.Views
                             MessageDialogHelper.ShowInvalidDialog(MessageDialog.FileNotFound, "Invalid POS path on " + terminal.Text + ".\r\nSettings.xml file not found!");
                             return false;
                         }
-                        var xdoc = XDocument.Load(pospath + "\\Settings.xml");
                         try
                         {
+                            var xdoc = XDocument.Load(pospath + "\\Settings.xml");
                             var element = xdoc.Element("Setting").Element("Application");
                             pos_branch_id = element.Element("BranchId").Value;
                             // Only the pos type takes its login from Settings.xml. For other types
@@ -669,16 +669,18 @@ namespace TerminalManager.Views
             }
 
             //add to startup registry
-            RegistryKey regkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-            try
+            using (RegistryKey regkey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
             {
-                // The Run entry points at update.sh rather than the application exe, so startup
-                // goes through the same script as the daily update.
-                regkey.SetValue("TerminalManager", target);
-            }
-            catch (Exception e)
-            {
-                ErrorLogger.Instance.Write("Error when trying to add Terminal Manager to startup registry. Exception: " + e);
+                try
+                {
+                    // The Run entry points at update.sh rather than the application exe, so startup
+                    // goes through the same script as the daily update.
+                    regkey.SetValue("TerminalManager", target);
+                }
+                catch (Exception e)
+                {
+                    ErrorLogger.Instance.Write("Error when trying to add Terminal Manager to startup registry. Exception: " + e);
+                }
             }
             // The earlier autoupdator is removed only after the task and the Run entry are in
             // place.
@@ -698,10 +700,10 @@ namespace TerminalManager.Views
                     Program.Restart();
                 }
             
-                var xdoc = XDocument.Load(configpath);
-                var app = xdoc.Element("Configuration").Element("Application");
                 try
                 {
+                    var xdoc = XDocument.Load(configpath);
+                    var app = xdoc.Element("Configuration").Element("Application");
                     app.Element("ApiVersion").Value = apiversionComboBox.Text;
                     app.Element("ApiServerAddress").Value = apiaddressTextBox.Text;
                     app.Element("FtpAddress").Value = ftpaddressTextBox.Text;

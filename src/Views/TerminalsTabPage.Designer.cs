@@ -298,15 +298,17 @@ namespace TerminalManager.Views
 
         public string GetDirectory()
         {
-            FolderBrowserDialog fbDialog = new FolderBrowserDialog();
-            fbDialog.ShowNewFolderButton = false;
-            fbDialog.Description = "Select Directory";
-            if (fbDialog.ShowDialog() != DialogResult.OK)
+            using (FolderBrowserDialog fbDialog = new FolderBrowserDialog())
             {
-                return "";
-            }
+                fbDialog.ShowNewFolderButton = false;
+                fbDialog.Description = "Select Directory";
+                if (fbDialog.ShowDialog() != DialogResult.OK)
+                {
+                    return "";
+                }
 
-            return fbDialog.SelectedPath;
+                return fbDialog.SelectedPath;
+            }
         }
 
         public void NumericTextBox_OnKeyPress(object sender, KeyPressEventArgs e)

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using TerminalManager.BackgroundWorkers;
 using Xunit;
@@ -44,6 +46,27 @@ namespace TerminalManager.Tests
         }
 
         [Fact]
+        public void HourlyCheckFindsAnOnlineServerAndClosesItsConnection()
+        {
+            WriteConfiguration(Terminal(25, 5, 1, server: ServerPath));
+            var listener = new TcpListener(IPAddress.Loopback, 80);
+            listener.Start();
+            try
+            {
+                Run(new HourlyCheckerBackgroundWorker());
+
+                Assert.Contains("[5-25-0-SERVER] Server state for branch 5 is Online", SystemLog());
+                var socket = listener.AcceptSocket();
+                socket.ReceiveTimeout = 2000;
+                Assert.Equal(0, socket.Receive(new byte[1]));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void MonthlyCheckWritesUnitSpecsHardwareAndReadingsButSkipsMarketLite()
         {
             WriteConfiguration(
@@ -58,7 +81,7 @@ namespace TerminalManager.Tests
             Assert.Equal("127.0.0.1", (string)hardware["public_ip"]);
             Assert.Equal("Springfield, Illinois, United States", (string)hardware["location"]);
             var readings = JObject.Parse(Reports("5-23-0-SERVER", "readings").Single())["readings"];
-            Assert.Equal("2026-11-30 02:05:00", (string)readings["zreading"]["date"]);
+            Assert.Equal("2026-11-30 14:05:00", (string)readings["zreading"]["date"]);
             Assert.Equal(50m, (decimal)readings["posd"]["total"]);
             Assert.False(Directory.Exists(GlobalVariables.JsonTextFolderPath + "\\5-24-1-MARKET_LITE"));
         }

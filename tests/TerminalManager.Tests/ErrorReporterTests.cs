@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -23,6 +25,8 @@ namespace TerminalManager.Tests
 
             var times = Reports("5-34-1-POS", "errors").Select(json => (string)JObject.Parse(json)["datetime"]).ToArray();
             Assert.NotEqual(times[times.Length - 2], times[times.Length - 1]);
+            var written = DateTime.ParseExact(times[times.Length - 1], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            Assert.True(Math.Abs((DateTime.Now - written).TotalMinutes) < 1);
         }
     }
 }

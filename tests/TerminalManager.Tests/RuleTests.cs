@@ -49,7 +49,7 @@ namespace TerminalManager.Tests
 
             File.WriteAllLines(pos + "\\settings.txt", new[] { "server=a", "userid=tm", "password=" + EncryptedPassword, "database=tmpos", "sqlport=3308" });
             terminal.SetTerminalDetails();
-            Assert.Equal("", terminal.Port);
+            Assert.Equal("3308", terminal.Port);
             Assert.Equal(0, terminal.TerminalNo);
         }
 
