@@ -207,8 +207,8 @@ namespace TerminalManager.BackgroundWorkers
             {
                 var procs = Process.GetProcessesByName("AutoSync");
                 if (procs.Length == 0) return null;
-                return (from some in procs
-                        select Path.GetDirectoryName(some.MainModule.FileName)
+                return (from process in procs
+                        select Path.GetDirectoryName(process.MainModule.FileName)
                     into dir
                     where File.Exists(dir + "\\Settings.xml")
                     select XDocument.Load(dir + "\\Settings.xml")
@@ -281,15 +281,15 @@ namespace TerminalManager.BackgroundWorkers
         /// slowly counts as offline. The callback's result is not used, and the return value reads
         /// Connected directly before the client is closed.
         /// </summary>
-        private bool CheckState(string IPAddress)
+        private bool CheckState(string ipAddress)
         {
             var result = false;
             // "localhost" in any letter case is mapped to the loopback address.
-            IPAddress = IPAddress.ToLower().Equals("localhost") ? "127.0.0.1" : IPAddress;
+            ipAddress = ipAddress.ToLower().Equals("localhost") ? "127.0.0.1" : ipAddress;
 
             using (var client = new TcpClient())
             {
-                client.BeginConnect(IPAddress, 80, asyncResult =>
+                client.BeginConnect(ipAddress, 80, asyncResult =>
                 {
                     try
                     {

@@ -109,19 +109,19 @@ namespace TerminalManager.BackgroundWorkers
                 : $"[{_reportsFolder}] Readings report failed! Check error logs.");
         }
 
-        private void PostUnitSpecs(Terminal _terminal)
+        private void PostUnitSpecs(Terminal terminal)
         {
             // Equals(null) on an instance is always false for a non-null terminal, and a null
             // terminal throws here. This branch therefore always runs for the terminals passed in.
-            if (!_terminal.Equals(null))
+            if (!terminal.Equals(null))
             {
-                Terminal = _terminal;
+                Terminal = terminal;
                 var values = new List<string>
                 {
                     Terminal.BranchId.ToString(), Terminal.TerminalNo.ToString(), Terminal.Type.ToString()
                 };
 
-                GlobalVariables.ClientDetails = Settings.Instance.ClientId + " " + _terminal.ClientNetworkId;
+                GlobalVariables.ClientDetails = Settings.Instance.ClientId + " " + terminal.ClientNetworkId;
                 PostClient = values.Aggregate(GlobalVariables.ClientDetails, (current, details) => current + " " + details);
             }
 
@@ -139,22 +139,22 @@ namespace TerminalManager.BackgroundWorkers
 
             // When no terminal is given, the report goes to an empty folder name.
             TerminalLogger.Instance.Write(ReportsHelper.WriteReport("unitspecs", json,
-                !_terminal.Equals(null) ? _reportsFolder : "")
+                !terminal.Equals(null) ? _reportsFolder : "")
                 ? "Unit specs report generated successfully."
                 : "Unit specs report failed! Check error logs.");
         }
 
-        private void PostHardwareSettings(Terminal _terminal)
+        private void PostHardwareSettings(Terminal terminal)
         {
-            if (!_terminal.Equals(null))
+            if (!terminal.Equals(null))
             {
-                Terminal = _terminal;
+                Terminal = terminal;
                 var values = new List<string>
                             {
                                 Terminal.BranchId.ToString(), Terminal.TerminalNo.ToString(), Terminal.Type.ToString()
                             };
 
-                GlobalVariables.ClientDetails = Settings.Instance.ClientId + " " + _terminal.ClientNetworkId;
+                GlobalVariables.ClientDetails = Settings.Instance.ClientId + " " + terminal.ClientNetworkId;
                 PostClient = values.Aggregate(GlobalVariables.ClientDetails, (current, details) => current + " " + details);
             }
 
@@ -174,7 +174,7 @@ namespace TerminalManager.BackgroundWorkers
                            ConverterHelper.JsonConverter(data);
 
             TerminalLogger.Instance.Write(ReportsHelper.WriteReport("hardwaresettings", json,
-                !_terminal.Equals(null) ? _reportsFolder : "")
+                !terminal.Equals(null) ? _reportsFolder : "")
                 ? "Hardware settings report generated successfully."
                 : "Hardware settings report failed! Check error logs.");
         }

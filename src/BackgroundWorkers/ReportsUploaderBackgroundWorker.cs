@@ -101,10 +101,10 @@ namespace TerminalManager.BackgroundWorkers
             {
                 string filename = Path.GetFileNameWithoutExtension(file);
 
-                var jsonFileToString = ConverterHelper.JsonFileToString(file);
+                var fileContents = ConverterHelper.JsonFileToString(file);
                 var client = "";
 
-                foreach (var json in jsonFileToString.Split(new[] {"Report DateTime:"}, StringSplitOptions.RemoveEmptyEntries))
+                foreach (var json in fileContents.Split(new[] {"Report DateTime:"}, StringSplitOptions.RemoveEmptyEntries))
                 {
                     var contents = json.Split(new[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
                     var data = "";

@@ -129,9 +129,9 @@ namespace TerminalManager.Entities
                                 else
                                 {
                                     // Text after a second '=' is dropped: "server=a=b" gives "a".
-                                    string[] framespec = setting.Split(new Char[] { '=' });
-                                    settingname = framespec[0].ToLower();
-                                    settingvalue = framespec.Length > 1 ? framespec[1] : "";
+                                    string[] keyvalue = setting.Split(new Char[] { '=' });
+                                    settingname = keyvalue[0].ToLower();
+                                    settingvalue = keyvalue.Length > 1 ? keyvalue[1] : "";
                                 }
 
                                 // Each key keeps its first occurrence in the file.
@@ -181,9 +181,9 @@ namespace TerminalManager.Entities
                 {
                     foreach (string setting in File.ReadAllLines(PosFile))
                     {
-                        string[] framespec = setting.Split(new Char[] { '=' });
-                        string settingname = framespec[0].ToLower();
-                        string settingvalue = framespec.Length > 1 ? framespec[1] : "";
+                        string[] keyvalue = setting.Split(new Char[] { '=' });
+                        string settingname = keyvalue[0].ToLower();
+                        string settingvalue = keyvalue.Length > 1 ? keyvalue[1] : "";
 
                         if (settingname.Equals("terminal"))
                         {
@@ -198,36 +198,36 @@ namespace TerminalManager.Entities
             try
             {
                 // The 32-bit install folder is checked before the 64-bit one.
-                string basedfolder = @"C:\Program Files (x86)\TeamViewer";
+                string teamViewerFolder = @"C:\Program Files (x86)\TeamViewer";
 
-                if (!Directory.Exists(basedfolder))
+                if (!Directory.Exists(teamViewerFolder))
                 {
-                    basedfolder = @"C:\Program Files\TeamViewer";
+                    teamViewerFolder = @"C:\Program Files\TeamViewer";
 
-                    if(!Directory.Exists(basedfolder))
+                    if(!Directory.Exists(teamViewerFolder))
                     {
                         return;
                     }
                 }
 
-                var getfiles = Directory.GetFiles(basedfolder, "TeamViewer.exe", System.IO.SearchOption.AllDirectories);
+                var exeFiles = Directory.GetFiles(teamViewerFolder, "TeamViewer.exe", System.IO.SearchOption.AllDirectories);
 
-                if (getfiles.Length == 0)
+                if (exeFiles.Length == 0)
                 {
                     return;
                 }
 
                 // Major version only: a product version starting "10." gives "10".
-                var getversion = FileVersionInfo.GetVersionInfo(getfiles[0]).ProductVersion.Split('.')[0];
+                var majorVersion = FileVersionInfo.GetVersionInfo(exeFiles[0]).ProductVersion.Split('.')[0];
                 // On 64-bit Windows a 32-bit TeamViewer's keys sit under WOW6432Node; versions 9
                 // and 10 nest ClientID one key deeper, others query the base key.
                 string querystring = Environment.Is64BitOperatingSystem ? "/c reg query HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\TeamViewer" : "/c reg query HKEY_LOCAL_MACHINE\\SOFTWARE\\TeamViewer";
 
-                if (getversion == "9")
+                if (majorVersion == "9")
                 {
                     querystring += @"\Version9";
                 }
-                else if (getversion == "10")
+                else if (majorVersion == "10")
                 {
                     querystring += @"\Version10";
                 }

@@ -326,7 +326,7 @@ namespace TerminalManager.Views
                 // whether settings come from settings.txt or Settings.xml.
                 if (typetext != "server")
                 {
-                    string pos_branch_id = "";
+                    string posBranchId = "";
                     if (pospath == "")
                     {
                         MessageDialogHelper.ShowInvalidDialog("Installation", "POS Path on " + terminal.Text + " is blank!");
@@ -381,7 +381,7 @@ namespace TerminalManager.Views
                                 }
                         
                                 // A branchid line with no value is rejected. If no branchid line
-                                // exists at all, pos_branch_id stays empty and the branch check
+                                // exists at all, posBranchId stays empty and the branch check
                                 // below fails.
                                 if (key == "branchid")
                                 {
@@ -390,7 +390,7 @@ namespace TerminalManager.Views
                                         MessageDialogHelper.ShowInvalidDialog(MessageDialog.InvalidPath, "POS path settings.txt BranchId value does not match Branch ID input on " + terminal.Text);
                                         return false;
                                     }
-                                    pos_branch_id = value;
+                                    posBranchId = value;
                                 }
                             }
                         }
@@ -411,7 +411,7 @@ namespace TerminalManager.Views
                         {
                             var xdoc = XDocument.Load(pospath + "\\Settings.xml");
                             var element = xdoc.Element("Setting").Element("Application");
-                            pos_branch_id = element.Element("BranchId").Value;
+                            posBranchId = element.Element("BranchId").Value;
                             // Only the pos type takes its login from Settings.xml. For other types
                             // the host and login come from the server config.xml read above.
                             if (typetext == "pos")
@@ -434,7 +434,7 @@ namespace TerminalManager.Views
                         return false;
                     }
 
-                    if (pos_branch_id != branchId)
+                    if (posBranchId != branchId)
                     {
                         MessageDialogHelper.ShowInvalidDialog(MessageDialog.InvalidPath, "POS path BranchId value on settings file does not match Branch ID input on " + terminal.Text);
                         return false;
@@ -753,8 +753,8 @@ namespace TerminalManager.Views
         void RemoveAutoUpdator()
         {
            
-            var suTarget = Environment.GetFolderPath(Environment.SpecialFolder.Startup) + @"\autoupdator.exe.lnk";
-            if (File.Exists(suTarget))
+            var startupShortcutPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup) + @"\autoupdator.exe.lnk";
+            if (File.Exists(startupShortcutPath))
             {
                 //close autoupdator
                 Process.GetProcessesByName("autoupdator").ToList().ForEach(pr => pr.Kill());
@@ -763,7 +763,7 @@ namespace TerminalManager.Views
                 // This GUID is the class id used to create the WshShell object that reads the .lnk
                 // target.
                 WshShell shell = (WshShell)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
-                IWshShortcut shortcut = ((IWshShortcut)shell.CreateShortcut(suTarget));
+                IWshShortcut shortcut = ((IWshShortcut)shell.CreateShortcut(startupShortcutPath));
                
                 updatorExePath = Path.GetDirectoryName(shortcut.TargetPath);
            

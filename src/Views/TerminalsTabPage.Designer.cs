@@ -224,9 +224,9 @@ namespace TerminalManager.Views
 
             autosyncPathTextBox.Text = GetAutoSyncPath();
 
-            foreach (TerminalType terminalTypes in Enum.GetValues(typeof(TerminalType)))
+            foreach (TerminalType terminalType in Enum.GetValues(typeof(TerminalType)))
             {
-                terminalTypeComboBox.Items.Add(terminalTypes);
+                terminalTypeComboBox.Items.Add(terminalType);
             }
         }
 
