@@ -92,7 +92,7 @@ namespace TerminalManager.BackgroundWorkers
                 {
                     // A missing sync path is reported only when the database version is 2.9 or
                     // higher. On older databases nothing is reported.
-                    if (Terminal.ManualsyncPath == "" && DatabaseRepository.GetDbVersion() >= (decimal)2.9)
+                    if (Terminal.ManualsyncPath == "" && DatabaseRepository.GetDbVersion() >= 2.9m)
                     {
                         var message = "No Autosync/Manualsync found";
                         ErrorLogger.Instance.Write(message);

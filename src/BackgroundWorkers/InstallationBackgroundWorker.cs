@@ -61,7 +61,7 @@ namespace TerminalManager.BackgroundWorkers
                                 new StringContent(json, Encoding.UTF8, "application/json"))
                             .Result;
 
-                        if ((response.StatusCode == HttpStatusCode.OK))
+                        if (response.StatusCode == HttpStatusCode.OK)
                         {
                             // Strips brackets and single quotes from the response and splits on
                             // commas. For example, "['a','b']" becomes ["a","b"]. Each param must

@@ -71,20 +71,14 @@ namespace TerminalManager.BackgroundWorkers
             if (zreadingData != null)
             {
                 // Dates are reformatted to the same 24-hour text layout as the report header.
-                var zdate = Convert.ToDateTime(zreadingData["date"]);
-                zreadingData["date"] = zdate.ToString("yyyy-MM-dd HH:mm:ss");
-
-                var zreaddate = Convert.ToDateTime(zreadingData["readingdate"]);
-                zreadingData["readingdate"] = zreaddate.ToString("yyyy-MM-dd HH:mm:ss");
+                zreadingData["date"] = Convert.ToDateTime(zreadingData["date"]).ToString("yyyy-MM-dd HH:mm:ss");
+                zreadingData["readingdate"] = Convert.ToDateTime(zreadingData["readingdate"]).ToString("yyyy-MM-dd HH:mm:ss");
             }
 
             if (posdData != null)
             {
-                var pdate = Convert.ToDateTime(posdData["date"]);
-                posdData["date"] = pdate.ToString("yyyy-MM-dd HH:mm:ss");
-
-                var preaddate = Convert.ToDateTime(posdData["readingdate"]);
-                posdData["readingdate"] = preaddate.ToString("yyyy-MM-dd HH:mm:ss");
+                posdData["date"] = Convert.ToDateTime(posdData["date"]).ToString("yyyy-MM-dd HH:mm:ss");
+                posdData["readingdate"] = Convert.ToDateTime(posdData["readingdate"]).ToString("yyyy-MM-dd HH:mm:ss");
             }
 
             var data = new Dictionary<string, object>

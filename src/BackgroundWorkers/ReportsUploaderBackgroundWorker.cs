@@ -102,19 +102,17 @@ namespace TerminalManager.BackgroundWorkers
                 string filename = Path.GetFileNameWithoutExtension(file);
 
                 var fileContents = ConverterHelper.JsonFileToString(file);
-                var client = "";
 
                 foreach (var json in fileContents.Split(new[] {"Report DateTime:"}, StringSplitOptions.RemoveEmptyEntries))
                 {
                     var contents = json.Split(new[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
-                    var data = "";
 
                     if (contents.Length >= 3)
                     {
                         // Every character other than a digit or a backslash becomes a space, which
                         // leaves the space-separated ids from the header line.
-                        client = Regex.Replace(contents[1], @"[^\\0-9]", " ").Trim();
-                        data = contents[2];
+                        var client = Regex.Replace(contents[1], @"[^\\0-9]", " ").Trim();
+                        var data = contents[2];
 
                         // Only the third line is sent. The JSON must therefore stay on a single
                         // line.

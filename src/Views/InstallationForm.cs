@@ -69,10 +69,8 @@ namespace TerminalManager.Views
         public void SetConfigValues()
         {
             TerminalsTab.TabPages.Clear();
-            var configpath = @"C:\tm\Configuration.xml";
-            // When the file is missing the restart is requested, and loading below still follows
-            // in this method.
-            if (!File.Exists(@"C:\tm\Configuration.xml"))
+            var configpath = Settings.XmlFilePath;
+            if (!File.Exists(configpath))
             {
                 var message = "Configuration.xml file is missing/deleted. Terminal Manager will now Restart";
                 TerminalLogger.Instance.Write(message);
@@ -94,9 +92,7 @@ namespace TerminalManager.Views
                 foreach (var terminal in app.Element("Terminals").Elements("Terminal"))
                 {
                     var type = Convert.ToInt32(terminal.Element("TerminalType").Value);
-                    TabControl.TabPageCollection tabpages = TerminalsTab.TabPages;
-                   
-                    tabpages.Add(new TerminalsTabPage
+                    TerminalsTab.TabPages.Add(new TerminalsTabPage
                     {
                         Text = "Terminal " + index,
                         clientnetworkIdTextBox = { Text = terminal.Element("ClientNetworkId").Value },
@@ -156,15 +152,14 @@ namespace TerminalManager.Views
             // per network.
             var networkIdGroups =
                 from terminal in TerminalsTab.TabPages.Cast<TerminalsTabPage>()
-                group terminal by terminal.clientnetworkIdTextBox.Text into grp
-                select grp;
+                group terminal by terminal.clientnetworkIdTextBox.Text;
             foreach (var group in networkIdGroups)
             {
                 var networkid = group.Key;
                 // Branch ids are sorted numerically, not as text, so "10" comes after "9". A
                 // non-numeric id throws here, because the shown Validate only checks BranchId for
                 // blank.
-                var sortedBranchId = (from terminaltab in @group orderby Convert.ToInt32(terminaltab.branchIdTextBox.Text.ToString()) select terminaltab.branchIdTextBox.Text.ToString()).ToArray();
+                var sortedBranchId = (from terminaltab in @group orderby Convert.ToInt32(terminaltab.branchIdTextBox.Text) select terminaltab.branchIdTextBox.Text).ToArray();
                 jsonList.Add(new Dictionary<string, object>
                 {
                    {"clientid", clientidTextBox.Text},
@@ -362,7 +357,7 @@ namespace TerminalManager.Views
                             {
                                 var keyvalue = line.Split('=');
                                 var key = keyvalue[0].ToLower();
-                                var value = keyvalue.Count() > 1 ? (string)keyvalue[1] : "";
+                                var value = keyvalue.Count() > 1 ? keyvalue[1] : "";
                                
                                 if (typetext == "pos" || typetext == "cirmspos")
                                 {
@@ -654,7 +649,7 @@ namespace TerminalManager.Views
                     var daytrigger = new DailyTrigger();
                     // The daily trigger is anchored to midnight of the day setup runs.
                     daytrigger.StartBoundary = Convert.ToDateTime(DateTime.Today.ToShortDateString() + " 00:00:00");
-                    daytrigger.DaysInterval = (short)1;
+                    daytrigger.DaysInterval = 1;
                     td.Triggers.Add(daytrigger);
 
                     // Create an action that will launch update.sh when the trigger fires
@@ -759,13 +754,12 @@ namespace TerminalManager.Views
                 //close autoupdator
                 Process.GetProcessesByName("autoupdator").ToList().ForEach(pr => pr.Kill());
 
-                var updatorExePath = "";
                 // This GUID is the class id used to create the WshShell object that reads the .lnk
                 // target.
                 WshShell shell = (WshShell)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
-                IWshShortcut shortcut = ((IWshShortcut)shell.CreateShortcut(startupShortcutPath));
+                IWshShortcut shortcut = (IWshShortcut)shell.CreateShortcut(startupShortcutPath);
                
-                updatorExePath = Path.GetDirectoryName(shortcut.TargetPath);
+                var updatorExePath = Path.GetDirectoryName(shortcut.TargetPath);
            
                 try
                 {
