@@ -50,13 +50,13 @@ namespace TerminalManager.Entities
         public void SetTerminalDetails()
         {
             XElement ConfigXML;
-            string ConfigFile = Type == 3 ? "" : this.ServerPath + "\\backstage\\config.xml";
+            string ConfigFile = Type == (int)Enums.TerminalType.POS ? "" : this.ServerPath + "\\backstage\\config.xml";
             string PosFile = "";
             // Reset so a missing settings file yields 0, not a value from an earlier call.
             this.TerminalNo = 0;
 
             // Type 1 has no POS settings; settings.txt wins when both files exist.
-            if (this.Type != 1)
+            if (this.Type != (int)Enums.TerminalType.Server)
             {
                 if (File.Exists(this.PosPath + "\\settings.txt"))
                 {
@@ -170,7 +170,7 @@ namespace TerminalManager.Entities
 
             // Read in a separate pass; here the last "terminal" line wins, and an empty value
             // gives 0.
-            if(this.Type != 1 && PosFile != "")
+            if(this.Type != (int)Enums.TerminalType.Server && PosFile != "")
             {
                 if (PosFile.Contains("xml"))
                 {

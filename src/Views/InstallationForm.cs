@@ -99,8 +99,8 @@ namespace TerminalManager.Views
                         branchIdTextBox = { Text = terminal.Element("BranchId").Value },
                         terminalTypeComboBox = { SelectedIndex = type > 4 ? type - 2 :  type - 1 },
                         serverPathTextBox = { Text = terminal.Element("ServerPath").Value },
-                        posPathTextBox = { Text = terminal.Element("PosPath").Value, Enabled = type != 1 },
-                        autosyncPathTextBox = { Text = terminal.Element("AutosyncPath").Value, Enabled = new []{1, 2}.Contains(type) },
+                        posPathTextBox = { Text = terminal.Element("PosPath").Value, Enabled = type != (int)TerminalType.Server },
+                        autosyncPathTextBox = { Text = terminal.Element("AutosyncPath").Value, Enabled = new []{(int)TerminalType.Server, (int)TerminalType.POSServer}.Contains(type) },
                         manualsyncPathTextBox = { Text = terminal.Element("ManualsyncPath").Value }
                     });
                     ++index;
